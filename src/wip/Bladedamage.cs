@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class BladeDamage : MonoBehaviour
+{
+    public float attackDamage;
+    public float attackSpeed;
+    public float playerSpeed;
+}
