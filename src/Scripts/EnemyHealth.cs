@@ -32,5 +32,6 @@ public class EnemyHealth : MonoBehaviour
 
 
     public void HealthScale(int difficulty, int depth) {
+        health *= 1 + 0.1f * (difficulty + depth - 1);
     }
 }
