@@ -58,8 +58,6 @@ namespace UnityEngine
             float distance = toTarget.magnitude;
             return distance <= maxDistanceDelta || distance == 0 ? target : current + toTarget / distance * maxDistanceDelta;
         }
-
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     // Only the rotation about z, the one a 2D game uses.
@@ -68,7 +66,6 @@ namespace UnityEngine
         internal float angle;
         public static Quaternion identity => default;
         public static Quaternion Euler(float x, float y, float z) => new Quaternion { angle = z };
-        public Vector3 eulerAngles => new Vector3(0, 0, angle);
     }
 
     public static class Mathf

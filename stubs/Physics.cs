@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         public Vector2 offset;
         internal virtual Vector2 extent => Vector2.zero;
-        internal bool works => enabled && !go.asset && !go.destroyed && !go.dying && go.activeInHierarchy;
+        internal bool works => enabled && !go.destroyed && !go.dying && go.activeInHierarchy;
 
         internal Rect bounds
         {
