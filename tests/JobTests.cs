@@ -45,6 +45,15 @@ public class JobTests
         }
         Assert.True(roomManager.currentRooms >= roomManager.dungeonComplexity);
         Assert.Empty(Play.All<DoorDestroy>());
+        // Placing again with only destroyed spawn points left ends placing.
+        GameObject gone = Object.Instantiate(new GameObject("SpawnPoint"), Vector3.zero, Quaternion.identity);
+        Object.Destroy(gone);
+        Engine.Frame();
+        roomManager.spawnPoints.Add(gone);
+        roomManager.placingRooms = true;
+        roomManager.changePlacingRooms = false;
+        Engine.Frames(2);
+        Assert.False(roomManager.placingRooms || roomManager.activeRoomPlacement);
     }
 
     [Fact]

@@ -34,6 +34,15 @@ public class RuleTests
         Assert.False(hallway.openings[0]);
         RoomData end = Placed(40, 60, false, "Hallways");
         Assert.Equal("EndRoom8(Clone)", end.gameObject.name);
+        // Unity may start the door checks before the ghost room itself.
+        Object.Instantiate(Game.ghostRoom, new Vector3(40 * 23, 70 * 13), Quaternion.identity);
+        foreach (GhostRoomDoorCollision door in Play.All<GhostRoomDoorCollision>())
+        {
+            door.enabled = false;
+            typeof(GhostRoomDoorCollision).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(door, null);
+        }
+        Engine.Frames(2);
+        Assert.Single(Play.All<RoomData>(), r => Play.At(r, 40 * 23, 70 * 13));
     }
 
     [Fact]

@@ -17,7 +17,7 @@ public class GhostRoom : MonoBehaviour
 
     private RoomManager roomManager;
 
-    void Start()
+    void Awake()
     {
         roomManager = GameObject.Find("RoomManager").GetComponent<RoomManager>(); 
     }
