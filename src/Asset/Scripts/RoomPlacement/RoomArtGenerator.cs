@@ -57,7 +57,7 @@ public class RoomArtGenerator : MonoBehaviour
     {
         int selection = Random.Range(0, roomManager.enemyRoomPrefabs.Count); 
         Instantiate(roomManager.enemyRoomPrefabs[selection], transform.position, Quaternion.identity);
-        roomManager.ResetAcitveArtPlacement();
+        roomManager.ResetActiveArtPlacement();
     }
 
     IEnumerator SpawnTorches(bool isEnemyRoom)
