@@ -12,7 +12,7 @@ public class SludgeSpitDamage : MonoBehaviour
     void Start() {
         player = GameObject.Find("Cyrus");
         rb = this.GetComponent<Rigidbody2D>();
-        Vector2 direction = (Vector2)(player.transform.position - transform.position).normalized;
+        Vector2 direction = (player.transform.position - transform.position).normalized;
         rb.velocity = direction * spitSpeed;
         StartCoroutine(SpitTimer());
     }

@@ -27,8 +27,7 @@ public class WeaponDamage : MonoBehaviour
 
     public void Run()
     {
-        GameObject constructWeaponObject = gameObject.transform.parent.gameObject;
-        constructWeapon = constructWeaponObject.GetComponent<ConstructWeapon>();
+        constructWeapon = transform.parent.GetComponent<ConstructWeapon>();
         handleMaterial = constructWeapon.handle.GetComponentInChildren<SpriteRenderer>();
         bladeMaterial = gameObject.GetComponent<SpriteRenderer>();
         bladeDamage = gameObject.GetComponent<BladeDamage>();
@@ -145,10 +144,8 @@ public class WeaponDamage : MonoBehaviour
             if (damageText != null && playerSpeedText != null)
             {
                 damageText.text = attackDamage.ToString();
-                string playerSpeedString = Mathf.Abs((playerSpeed * 2)).ToString();
-                playerSpeedText.text = playerSpeedString;
-                string attackSpeedString = Mathf.Abs((attackSpeed * 2)).ToString();
-                attackSpeedText.text = attackSpeedString;
+                playerSpeedText.text = Mathf.Abs(playerSpeed * 2).ToString();
+                attackSpeedText.text = Mathf.Abs(attackSpeed * 2).ToString();
                 changedWeaponStats = true;
             }
         }
