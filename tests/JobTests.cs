@@ -7,13 +7,13 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// One test a job of ../shared/JOBS.md, through the scripts as the example joins them.
+// One test a job of the game, through the scripts as the example joins them.
 public class JobTests
 {
     static readonly (int x, int y)[] steps = { (0, 1), (1, 0), (0, -1), (-1, 0) };
 
     [Fact]
-    public void J1_StartFadesToBlackThenLoadsTheDungeon_QuitQuits()
+    public void StartFadesToBlackThenLoadsTheDungeon_QuitQuits()
     {
         Game.Start(1);
         Game.Command("start");
@@ -28,7 +28,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_PiecesMatchTheirNeighboursDoorsAndEveryEndIsClosed()
+    public void PiecesMatchTheirNeighboursDoorsAndEveryEndIsClosed()
     {
         RoomManager roomManager = Play.Dungeon();
         var pieces = Play.All<RoomData>().ToDictionary(p => ((int)Math.Round(p.transform.position.x / 23), (int)Math.Round(p.transform.position.y / 13)));
@@ -57,7 +57,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_RoomsGetFloorsAndRolesThenThePlayerIsLetIn()
+    public void RoomsGetFloorsAndRolesThenThePlayerIsLetIn()
     {
         RoomManager roomManager = Play.Dungeon(depth: 3);
         Assert.Single(Play.Named<NonSpawnerCollider>("Staircase(Clone)"));
@@ -73,7 +73,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_EnteringAPedestalRoomRevealsItsWeaponAndLightsItsTorches()
+    public void EnteringAPedestalRoomRevealsItsWeaponAndLightsItsTorches()
     {
         Play.Dungeon();
         NonSpawnerCollider pedestal = Play.Named<NonSpawnerCollider>("WeaponPedestal(Clone)").Single(p => Play.At(p, 0, 13));
@@ -86,7 +86,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_EnemyRoomClosesItsGatesAndSpawnsScaledEnemiesUntilAllAreDead()
+    public void EnemyRoomClosesItsGatesAndSpawnsScaledEnemiesUntilAllAreDead()
     {
         RoomManager roomManager = Play.Dungeon();
         EnemySpawnerCollider spawner = Play.All<EnemySpawnerCollider>().First();
@@ -107,7 +107,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_KeysWalkAndSpaceDodgesAboutOnceASecond()
+    public void KeysWalkAndSpaceDodgesAboutOnceASecond()
     {
         Play.Dungeon();
         Animator animator = Play.Player.GetComponent<Animator>();
@@ -130,7 +130,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_PlayerFacesTheMouseOrItsWayAndTheCameraStepsARoom()
+    public void PlayerFacesTheMouseOrItsWayAndTheCameraStepsARoom()
     {
         Play.Dungeon();
         Game.Command("mouse 100 540");
@@ -147,7 +147,7 @@ public class JobTests
     [Theory]
     [InlineData(1600, 1200, 0, 0.125f, 1, 0.75f)]
     [InlineData(2520, 1080, 0.119f, 0, 0.762f, 1)]
-    public void J7_TheViewIsLetterboxedTo16By9(int width, int height, float x, float y, float viewWidth, float viewHeight)
+    public void TheViewIsLetterboxedTo16By9(int width, int height, float x, float y, float viewWidth, float viewHeight)
     {
         Game.Start(1);
         Screen.width = width;
@@ -159,7 +159,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_KeysToggleMouseAimAndCycleTheFrameCap()
+    public void KeysToggleMouseAimAndCycleTheFrameCap()
     {
         Play.Dungeon();
         Game.Command("m");
@@ -178,7 +178,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_ARevealedWeaponForgesItselfAndShowsItsStatsAgainstTheOneInHand()
+    public void ARevealedWeaponForgesItselfAndShowsItsStatsAgainstTheOneInHand()
     {
         RoomManager roomManager = Play.Dungeon();
         ConstructWeapon held = Play.TakeFirstWeapon();
@@ -204,7 +204,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_InteractTakesAWeaponDropsTheOneHeldAndTheHeldOneSetsSpeedAndSwing()
+    public void InteractTakesAWeaponDropsTheOneHeldAndTheHeldOneSetsSpeedAndSwing()
     {
         Play.Dungeon();
         ConstructWeapon first = Play.TakeFirstWeapon();
@@ -226,7 +226,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_ASwingHitsAnEnemyForTheWeaponsDamageAndKillsItAtZero()
+    public void ASwingHitsAnEnemyForTheWeaponsDamageAndKillsItAtZero()
     {
         RoomManager roomManager = Play.Dungeon();
         float damage = Play.TakeFirstWeapon().GetComponentInChildren<WeaponDamage>().attackDamage;
@@ -245,7 +245,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_APotionGivesTwentyFiveHealthUpToAHundred()
+    public void APotionGivesTwentyFiveHealthUpToAHundred()
     {
         RoomManager roomManager = Play.Dungeon();
         foreach (float before in new[] { 50f, 90f })
@@ -261,7 +261,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_SludgeChasesAndSpitsThatHurtOrVanishAfterFiveSeconds()
+    public void SludgeChasesAndSpitsThatHurtOrVanishAfterFiveSeconds()
     {
         RoomManager roomManager = Play.Dungeon();
         Transform sludge = Play.Spawn<Transform>(roomManager.enemies[0], new Vector2(8, 0));
@@ -278,7 +278,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_VampireHidesAndSendsABatThatHurtsOnce()
+    public void VampireHidesAndSendsABatThatHurtsOnce()
     {
         RoomManager roomManager = Play.Dungeon();
         VampireAI vampire = Play.Spawn<VampireAI>(roomManager.enemies[1], new Vector2(5, 0));
@@ -293,7 +293,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J15_TheHealthBarFollowsThePlayersHealth()
+    public void TheHealthBarFollowsThePlayersHealth()
     {
         Play.Dungeon();
         Play.Health.health = 42;
@@ -302,7 +302,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J16_StairsLeadToADeeperLevelCarryingPlayerWeaponCameraAndManager()
+    public void StairsLeadToADeeperLevelCarryingPlayerWeaponCameraAndManager()
     {
         RoomManager roomManager = Play.Dungeon();
         ConstructWeapon weapon = Play.TakeFirstWeapon();
@@ -330,7 +330,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J16_CompilingTextCountsItsDotsAndStartsOverWhenShownAgain()
+    public void CompilingTextCountsItsDotsAndStartsOverWhenShownAgain()
     {
         Play.Dungeon();
         GameObject compiling = Camera.main.transform.Find("Canvas/Compiling").gameObject;
